@@ -291,12 +291,12 @@ namespace DataFlow.Engine
                     this.monitor.StopProcess(comp.AliasName);
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     this.monitor.StopProcess(comp.AliasName);
                     // A failing threaded component ends the thread here, so no completion record
-                    // is written.
-                    throw ex;
+                    // is written. Nothing is rethrown, as that would end the host process.
+                    return;
                 }
             }
             this.UpdateCompleteLog();
@@ -340,6 +340,8 @@ namespace DataFlow.Engine
                     else
                         content = content.Replace(mark, paraVal + "");
                 }
+                else
+                    content = content.Replace(mark, "");
                 mark = this.GetMarks(content);
             }
             return content;

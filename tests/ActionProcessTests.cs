@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 using DataFlow.Component.Interface;
@@ -80,6 +81,18 @@ namespace DataFlow.Engine.Tests
         }
 
         [Fact]
+        public void FailedThreadedStepEndsItsThreadWithoutCompletionRecordAndLeavesHostRunning()
+        {
+            this.Start(this.nodeURI).Execute(Definition("System", "SendStatusAndWait", "", Invoke("Fail", "t1", "true"), Invoke("Join", "t2", "true", "x")));
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!this.Rows("NODE_PROCESS_MONITOR", "NODE_ADDRESS", this.nodeURI).Any(row => row["PROCESS_STATUS"].Equals("Stopped")) && watch.Elapsed.TotalSeconds < 10)
+                Thread.Sleep(50);
+            Thread.Sleep(500);
+            Assert.Equal("t1:Stopped", string.Join(",", this.Rows("NODE_PROCESS_MONITOR", "NODE_ADDRESS", this.nodeURI).Select(row => row["PROCESS_NAME"] + ":" + row["PROCESS_STATUS"])));
+            Assert.Empty(this.Rows("NODE_OPERATION_LOG_STATUS", "OPERATION_LOG_ID", this.operationLogID));
+        }
+
+        [Fact]
         public void MonitorClearsOnlyThisNodeAndStopsEveryStepEvenAFailedOne()
         {
             string otherNode = "test-" + Guid.NewGuid();
@@ -133,13 +146,14 @@ namespace DataFlow.Engine.Tests
         }
 
         [Fact]
-        public void MergedByteArrayIsReadAsUtf8()
+        public void MergedByteArrayIsReadAsUtf8AndMissingGlobalAsNothing()
         {
             ActionProcess process = this.Start(this.nodeURI);
             process.CreateActionParameter("bytes", Encoding.UTF8.GetBytes("grüße"));
             process.CreateActionParameter("name", "world");
-            object[] values = (object[])process.Execute(Definition("None", "None", "", Invoke("Pass", "a", "false", "{global::bytes} {global::name}")));
-            Assert.Equal("grüße world", values[0]);
+            Task<object> run = Task.Run(() => process.Execute(Definition("None", "None", "", Invoke("Pass", "a", "false", "{global::bytes} {global::missing}{global::name}"))));
+            Assert.True(run.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("grüße world", ((object[])run.Result)[0]);
         }
 
         private ActionProcess Start(string nodeURI)
