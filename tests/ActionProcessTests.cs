@@ -69,7 +69,7 @@ namespace DataFlow.Engine.Tests
                 Invoke("Join", "thread2", "true", "{thread1::text}", "three"),
                 Invoke("Join", "last", "false", "four")));
             Assert.Equal("four", ((IActionParameter)result).ParameterValue);
-            DataRow completion = Assert.Single(this.WaitForCompletion());
+            DataRow completion = Assert.Single(this.WaitFor(() => this.Rows("NODE_OPERATION_LOG_STATUS", "OPERATION_LOG_ID", this.operationLogID)));
             string main = Environment.CurrentManagedThreadId + ":";
             string[] runs = Join.Runs.ToArray();
             Assert.Equal(new[] { main + "one", main + "four" }, runs.Take(2));
@@ -84,9 +84,7 @@ namespace DataFlow.Engine.Tests
         public void FailedThreadedStepEndsItsThreadWithoutCompletionRecordAndLeavesHostRunning()
         {
             this.Start(this.nodeURI).Execute(Definition("System", "SendStatusAndWait", "", Invoke("Fail", "t1", "true"), Invoke("Join", "t2", "true", "x")));
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!this.Rows("NODE_PROCESS_MONITOR", "NODE_ADDRESS", this.nodeURI).Any(row => row["PROCESS_STATUS"].Equals("Stopped")) && watch.Elapsed.TotalSeconds < 10)
-                Thread.Sleep(50);
+            this.WaitFor(() => this.Rows("NODE_PROCESS_MONITOR", "NODE_ADDRESS", this.nodeURI).Where(row => row["PROCESS_STATUS"].Equals("Stopped")).ToList());
             Thread.Sleep(500);
             Assert.Equal("t1:Stopped", string.Join(",", this.Rows("NODE_PROCESS_MONITOR", "NODE_ADDRESS", this.nodeURI).Select(row => row["PROCESS_NAME"] + ":" + row["PROCESS_STATUS"])));
             Assert.Empty(this.Rows("NODE_OPERATION_LOG_STATUS", "OPERATION_LOG_ID", this.operationLogID));
@@ -173,11 +171,11 @@ namespace DataFlow.Engine.Tests
             return table.Rows.Cast<DataRow>().Where(row => row[column].Equals(value)).ToList();
         }
 
-        private List<DataRow> WaitForCompletion()
+        private List<DataRow> WaitFor(Func<List<DataRow>> read)
         {
             Stopwatch watch = Stopwatch.StartNew();
             List<DataRow> rows;
-            while ((rows = this.Rows("NODE_OPERATION_LOG_STATUS", "OPERATION_LOG_ID", this.operationLogID)).Count == 0 && watch.Elapsed.TotalSeconds < 10)
+            while ((rows = read()).Count == 0 && watch.Elapsed.TotalSeconds < 10)
                 Thread.Sleep(50);
             return rows;
         }
