@@ -129,10 +129,10 @@ namespace DataFlow.Engine
         /// <returns></returns>
         public IActionParameter CreateActionParameter(string name,object value)
         {
-            ActionParameter actPra = new ActionParameter(name,value);
+            ActionParameter para = new ActionParameter(name,value);
             // Every call adds a new global, even when one with the same name already exists.
-            this.gParameters.Add(actPra);
-            return actPra;
+            this.gParameters.Add(para);
+            return para;
         }
         #endregion
 
@@ -150,7 +150,7 @@ namespace DataFlow.Engine
 
         private object ExecuteProcess()
         {
-            List<ActionComponent> runAsSeqComps = new List<ActionComponent>();
+            List<ActionComponent> comps = new List<ActionComponent>();
             XmlNodeList variables = this.xProcess.SelectNodes(".//variables/variable");
             foreach (XmlNode variable in variables)
             {
@@ -174,9 +174,9 @@ namespace DataFlow.Engine
             {
                 ActionComponent comp = this.GetActionComponent(invoke);
                 if (comp != null)
-                    runAsSeqComps.Add(comp);
+                    comps.Add(comp);
             }
-            return this.RunProcess(runAsSeqComps);
+            return this.RunProcess(comps);
         }
 
         private ActionComponent GetActionComponent(XmlNode node)
@@ -215,7 +215,7 @@ namespace DataFlow.Engine
         {
             object result = null;
             //List of concurrent components
-            List<ActionComponent> comAsThreadComps = new List<ActionComponent>();
+            List<ActionComponent> runAsThreadComps = new List<ActionComponent>();
             foreach (ActionComponent comp in comps)
             {
                 //if component is not running as thread, execute it directly
@@ -245,16 +245,16 @@ namespace DataFlow.Engine
                     #endregion
                 }
                 else //Add to list
-                    comAsThreadComps.Add(comp);
+                    runAsThreadComps.Add(comp);
             }
             // Sequential components resolve marks against earlier sequential results only.
             // Threaded ones can also use the results of earlier threaded ones.
-            if (comAsThreadComps.Count > 0)
+            if (runAsThreadComps.Count > 0)
             {
                 //If the process contains concurrent component, create a new thread to execute.
                 System.Threading.Thread th = new System.Threading.Thread(RunProcessThread);
-                th.Start(comAsThreadComps);
-                comAsThreadComps = new List<ActionComponent>();
+                th.Start(runAsThreadComps);
+                runAsThreadComps = new List<ActionComponent>();
             }
             else
             {
