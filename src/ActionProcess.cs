@@ -165,7 +165,7 @@ namespace DataFlow.Engine
                     if (apara != null)
                         apara.ParameterValue = value;
                     else
-                        apara = this.CreateActionParameter(aliasName, value);
+                        this.CreateActionParameter(aliasName, value);
                 }
             }
 
@@ -254,7 +254,6 @@ namespace DataFlow.Engine
                 //If the process contains concurrent component, create a new thread to execute.
                 System.Threading.Thread th = new System.Threading.Thread(RunProcessThread);
                 th.Start(runAsThreadComps);
-                runAsThreadComps = new List<ActionComponent>();
             }
             else
             {
@@ -318,8 +317,7 @@ namespace DataFlow.Engine
                 }
                 else
                 {
-                    object obj = this.GetMarkValue(text, ht);
-                    para.ParameterValue = obj;
+                    para.ParameterValue = this.GetMarkValue(text, ht);
                 }
             }
         }
@@ -375,10 +373,9 @@ namespace DataFlow.Engine
             if (values.Length != 2) return markedVal;
             if (values[0].ToLower().Trim() == "global")
             {
-                IActionParameter ipara = this.GetActionParameter(gParameters, values[1]);
                 // Returns the parameter object, not its value. GetMergedContent relies on this
                 // when it casts to IActionParameter.
-                if(ipara!=null)return ipara;else return null;
+                return this.GetActionParameter(gParameters, values[1]);
             }
             // For anything other than "global", only the prefix is used. It looks up the whole
             // result of the step with that alias, and the name part is ignored. Results of
@@ -414,9 +411,7 @@ namespace DataFlow.Engine
         private void UpdateCompleteLog()
         {
             DBAdapter dbAdapter = new DBAdapter("node");
-            string query = "";
-            
-            query = "select LAST_USED_NUMBER from SYS_SEQUENCE_NO where TABLE_NAME='NODE_OPERATION_LOG_STATUS' and COLUMN_NAME='OPERATION_LOG_STATUS_ID'";
+            string query = "select LAST_USED_NUMBER from SYS_SEQUENCE_NO where TABLE_NAME='NODE_OPERATION_LOG_STATUS' and COLUMN_NAME='OPERATION_LOG_STATUS_ID'";
             DataTable dt = new DataTable();
             dbAdapter.GetDataTable("SYS_SEQUENCE_NO", query, dt);
             // A SYS_SEQUENCE_NO row for this table and column must exist. If the last used number
